@@ -325,8 +325,8 @@ namespace Gousei_kun {
             for (int y = 0; y < bmp.Height; y++) {
                 for (int x = 0; x < bmp.Width; x++) {
                     byte* pindex;
-                    pindex = (byte*)(pbmp + srcdata.Stride * y + (x / 1));
-                    int index = ((*pindex) & (0x01 << (x % 1))) != 0 ? 1 : 0;
+                    pindex = (byte*)(pbmp + srcdata.Stride * y + (x / 8));
+                    int index = ((*pindex) & (0x80 >> (x % 8))) != 0 ? 1 : 0;
                     ARGB* pcindexs = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
                     ARGB.SetColor(pcindexs, palette.Entries[index]);
                 }
