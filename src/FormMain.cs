@@ -375,7 +375,7 @@ namespace Gousei_kun {
             openFileDialog1.Filter = filter;
             if (openFileDialog1.ShowDialog() == DialogResult.OK) {
                 BackFileName = openFileDialog1.FileName;
-                BackImage = new Bitmap(BackFileName);
+                BackImage = ReadBitmap(BackFileName);
                 DrawImage(pictureBoxBack, BackImage);
                 BackName = openFileDialog1.SafeFileName;
                 textBackImage.Text = BackName;
@@ -395,7 +395,7 @@ namespace Gousei_kun {
             openFileDialog1.Filter = filter;
             if (openFileDialog1.ShowDialog() == DialogResult.OK) {
                 CharFileName = openFileDialog1.FileName;
-                CharImage = new Bitmap(CharFileName);
+                CharImage = ReadBitmap(CharFileName);
                 DrawImage(pictureBoxFront, CharImage);
                 CharName = openFileDialog1.SafeFileName;
                 textBoxFront.Text = CharName;
@@ -637,7 +637,7 @@ namespace Gousei_kun {
             // background.
             for (int i = 0; i < filelist.Length; i++) {
                 BackFileName = filelist[i];
-                BackImage = new Bitmap(BackFileName);
+                BackImage = ReadBitmap(BackFileName);
                 DrawImage(pictureBoxBack, BackImage);
                 BackName = PathToFileName(BackFileName);
                 textBackImage.Text = BackName;
@@ -658,7 +658,7 @@ namespace Gousei_kun {
             // When several files are dropped, the last one stays as the character.
             for (int i = 0; i < filelist.Length; i++) {
                 CharFileName = filelist[i];
-                CharImage = new Bitmap(CharFileName);
+                CharImage = ReadBitmap(CharFileName);
                 DrawImage(pictureBoxFront, CharImage);
                 CharName = PathToFileName(CharFileName);
                 textBoxFront.Text = CharName;

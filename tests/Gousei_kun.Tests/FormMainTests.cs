@@ -62,6 +62,38 @@ namespace Gousei_kun.Tests {
         }
 
         /// <summary>
+        /// パレット付き BMP ファイルを作る（1bit か 8bit、行ごとに左から）
+        /// </summary>
+        private string MakePaletteBmp(string name, int bits, Color[] palette, int width, int[] indexes) {
+            string path = Path.Combine(dir, name);
+            int height = indexes.Length / width;
+            int stride = (width * bits + 31) / 32 * 4;
+            int offset = 14 + 40 + 4 * palette.Length;
+            using (BinaryWriter w = new BinaryWriter(File.Create(path))) {
+                w.Write((byte)'B'); w.Write((byte)'M'); w.Write(offset + stride * height); w.Write(0); w.Write(offset);
+                w.Write(40); w.Write(width); w.Write(height); w.Write((short)1); w.Write((short)bits);
+                w.Write(0); w.Write(stride * height); w.Write(2835); w.Write(2835); w.Write(palette.Length); w.Write(0);
+                foreach (Color c in palette) {
+                    w.Write(new byte[] { c.B, c.G, c.R, 0 });
+                }
+                // 行は下から、1bit は先頭の画素が上位ビット
+                for (int y = height - 1; y >= 0; y--) {
+                    byte[] row = new byte[stride];
+                    for (int x = 0; x < width; x++) {
+                        int index = indexes[y * width + x];
+                        if (bits == 1) {
+                            row[x / 8] |= (byte)(index << (7 - x % 8));
+                        } else {
+                            row[x] = (byte)index;
+                        }
+                    }
+                    w.Write(row);
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
         /// ボタンを押し、開いたファイルダイアログにパスを入れて確定する
         /// </summary>
         private void ClickWithDialog(string button, string path) {
@@ -246,6 +278,27 @@ namespace Gousei_kun.Tests {
             using (Bitmap saved = new Bitmap(png)) {
                 Assert.Equal(Red.ToArgb(), saved.GetPixel(1, 1).ToArgb());
                 Assert.Equal(Blue.ToArgb(), saved.GetPixel(0, 0).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void PaletteBmpsLoadAsArgbWithTheirColours() {
+            // 16x4 の白地、左端に幅3の黒い帯、2行目だけ x = 9 も黒
+            int[] bar = Enumerable.Range(0, 64).Select(i => i % 16 < 3 || i == 25 ? 1 : 0).ToArray();
+            Color[] mono = { Color.White, Color.Black };
+            Color[] six = { Red, Green, Blue, Color.Yellow, Color.Cyan, Color.Magenta };
+            int[] sixIndexes = { 0, 1, 2, 3, 4, 5 };
+            var cases = new[] {
+                new { Path = MakePaletteBmp("bar.bmp", 1, mono, 16, bar), Palette = mono, Indexes = bar, Width = 16 },
+                new { Path = MakePaletteBmp("six.bmp", 8, six, 3, sixIndexes), Palette = six, Indexes = sixIndexes, Width = 3 },
+            };
+            foreach (var c in cases) {
+                Drop("pictureBoxBack", c.Path);
+                Bitmap loaded = Get<Bitmap>("BackImage");
+                Assert.Equal(PixelFormat.Format32bppArgb, loaded.PixelFormat);
+                for (int i = 0; i < c.Indexes.Length; i++) {
+                    Assert.Equal(c.Palette[c.Indexes[i]].ToArgb(), loaded.GetPixel(i % c.Width, i / c.Width).ToArgb());
+                }
             }
         }
     }
