@@ -24,7 +24,7 @@ namespace Gousei_kun.Tests {
 
         public FormMainTests() {
             Directory.CreateDirectory(dir);
-            // Mono のダイアログは前回のフォルダを覚えているので、一時フォルダから始める
+            // Mono のダイアログは無いフォルダ（~/Desktop）から始まると入力したパスを拒むので、一時フォルダから始める
             Get<FileDialog>("openFileDialog1").InitialDirectory = dir;
             Get<FileDialog>("saveFileDialog1").InitialDirectory = dir;
             form.Show();
