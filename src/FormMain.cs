@@ -183,6 +183,7 @@ namespace Gousei_kun {
         private void DrawImage(PictureBox pbox, Bitmap bmp) {
             Graphics gs = pbox.CreateGraphics();
             DrawGraphics(gs, pbox, bmp);
+            gs.Dispose();
         }
         /// <summary>
         /// グラフィックにビットマップを描画
@@ -217,6 +218,7 @@ namespace Gousei_kun {
         private void DrawColor(PictureBox pbox, Color col) {
             Graphics gs = pbox.CreateGraphics();
             DrawColorGraphics(gs, pbox, col);
+            gs.Dispose();
         }
         /// <summary>
         /// グラフィックに色を描画
@@ -228,6 +230,7 @@ namespace Gousei_kun {
             SolidBrush brs = new SolidBrush(col);
             Rectangle rect = new Rectangle(0, 0, pbox.Width, pbox.Height);
             gs.FillRectangle(brs, rect);
+            brs.Dispose();
         }
         /// <summary>
         /// フォームのロード時
@@ -474,6 +477,9 @@ namespace Gousei_kun {
             BitmapData dataBack = BackImage.LockBits(rectBack, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
             Rectangle rectChar = new Rectangle(0, 0, CharImage.Width, CharImage.Height);
             BitmapData dataChar = CharImage.LockBits(rectChar, ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            if (CombiImage != null) {
+                CombiImage.Dispose();
+            }
             CombiImage = new Bitmap(BackImage.Width, BackImage.Height, PixelFormat.Format32bppArgb);
             // The result uses the background's rectangle because it has the same size.
             BitmapData dataCombi = CombiImage.LockBits(rectBack, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
