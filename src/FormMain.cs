@@ -555,16 +555,11 @@ namespace Gousei_kun {
                         break;
                     }
                 }
-                string ext_s1 = "bmp";
-                string ext_s2 = "jpg";
-                string ext_s3 = "gif";
-                string ext_s4 = "png";
-                string ext_s5 = "tif";
-                ext_table[] ext_table = {new ext_table(ext_s1, ImageFormat.Bmp),
-                                         new ext_table(ext_s2, ImageFormat.Jpeg),
-                                         new ext_table(ext_s3, ImageFormat.Gif),
-                                         new ext_table(ext_s4, ImageFormat.Png),
-                                         new ext_table(ext_s5, ImageFormat.Tiff),
+                ext_table[] ext_table = {new ext_table("bmp", ImageFormat.Bmp),
+                                         new ext_table("jpg", ImageFormat.Jpeg),
+                                         new ext_table("gif", ImageFormat.Gif),
+                                         new ext_table("png", ImageFormat.Png),
+                                         new ext_table("tif", ImageFormat.Tiff),
                                         };
                 // When no known extension matches, the image is saved as BMP.
                 ImageFormat enc = ImageFormat.Bmp;
