@@ -196,8 +196,8 @@ namespace Gousei_kun {
             // The smaller of the two ratios is used so the whole image fits and keeps its aspect
             // ratio. A 1000x500 image in a 348x461 box gets ratx = 0.348 and is drawn 348x174.
             // Images smaller than the box are enlarged.
-            double ratx = (double)pbox.Width / (double)bmp.Width;
-            double raty = (double)pbox.Height / (double)bmp.Height;
+            double ratx = (double)pbox.Width / bmp.Width;
+            double raty = (double)pbox.Height / bmp.Height;
             int w, h;
             if (ratx < raty) {
                 w = (int)(bmp.Width * ratx);
@@ -328,7 +328,7 @@ namespace Gousei_kun {
             for (int y = 0; y < bmp.Height; y++) {
                 for (int x = 0; x < bmp.Width; x++) {
                     byte* pindex;
-                    pindex = (byte*)(pbmp + srcdata.Stride * y + (x / 8));
+                    pindex = pbmp + srcdata.Stride * y + (x / 8);
                     int index = ((*pindex) & (0x80 >> (x % 8))) != 0 ? 1 : 0;
                     ARGB* pcindexs = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
                     ARGB.SetColor(pcindexs, palette.Entries[index]);
@@ -356,7 +356,7 @@ namespace Gousei_kun {
                     byte* pindex;
                     // Each source byte is a palette index. Rows are addressed by Stride, because a
                     // row can be padded wider than Width bytes.
-                    pindex = (byte*)(pbmp + srcdata.Stride * y + x);
+                    pindex = pbmp + srcdata.Stride * y + x;
                     int index = *pindex;
                     ARGB * pcindexs = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
                     // The palette colour's alpha is copied as well, so the expanded pixel keeps
