@@ -36,11 +36,11 @@ namespace Gousei_kun {
                     return true;
                 }
             }
-            public unsafe static void SetColor(ARGB *pl, Color r) {
-                pl->A = r.A;
-                pl->R = r.R;
-                pl->G = r.G;
-                pl->B = r.B;
+            public unsafe static void SetColor(ARGB *pixel, Color col) {
+                pixel->A = col.A;
+                pixel->R = col.R;
+                pixel->G = col.G;
+                pixel->B = col.B;
             }
         }
         /// <summary>
@@ -330,8 +330,8 @@ namespace Gousei_kun {
                     byte* pindex;
                     pindex = pbmp + srcdata.Stride * y + (x / 8);
                     int index = ((*pindex) & (0x80 >> (x % 8))) != 0 ? 1 : 0;
-                    ARGB* pcindexs = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
-                    ARGB.SetColor(pcindexs, palette.Entries[index]);
+                    ARGB* pcpixel = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
+                    ARGB.SetColor(pcpixel, palette.Entries[index]);
                 }
             }
             bmp.UnlockBits(srcdata);
@@ -358,10 +358,10 @@ namespace Gousei_kun {
                     // row can be padded wider than Width bytes.
                     pindex = pbmp + srcdata.Stride * y + x;
                     int index = *pindex;
-                    ARGB * pcindexs = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
+                    ARGB* pcpixel = (ARGB*)(pcbmp + dstdata.Stride * y + 4 * x);
                     // The palette colour's alpha is copied as well, so the expanded pixel keeps
                     // the palette's transparency.
-                    ARGB.SetColor(pcindexs, palette.Entries[index]);
+                    ARGB.SetColor(pcpixel, palette.Entries[index]);
                 }
             }
             bmp.UnlockBits(srcdata);
