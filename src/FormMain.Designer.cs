@@ -193,7 +193,7 @@ namespace Gousei_kun
             this.MaximizeBox = false;
             this.Name = "FormMain";
             this.Text = "合成くん";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.FormMain_Load);
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.FormMain_Paint);
             this.DragEnter += new System.Windows.Forms.DragEventHandler(this.FormMain_DragEnter);
             this.groupBox1.ResumeLayout(false);

@@ -237,7 +237,7 @@ namespace Gousei_kun {
         /// </summary>
         /// <param name="sender">フォーム</param>
         /// <param name="e">イベント</param>
-        private void Form1_Load(object sender, EventArgs e) {
+        private void FormMain_Load(object sender, EventArgs e) {
             pictureBoxBack.AllowDrop = true;
             pictureBoxFront.AllowDrop = true;
             UpdateControl();
